@@ -167,13 +167,13 @@ namespace ZappRToolkit
 
         private int Move(int offset)
         {
-            // The filler byte is read only to step past it and is not stored in the Copy command.
             byte fillbyte = this.ReadByte(offset); offset++;
             int copyStart = this.ReadLongword(offset); offset = offset + 4;
             int copyLength = this.ReadLongword(offset); offset = offset + 4;
             int pasteStart = this.ReadLongword(offset);
 
-            ZappRToolkit.Objects.Copy command = new ZappRToolkit.Objects.Copy();
+            ZappRToolkit.Objects.Move command = new ZappRToolkit.Objects.Move();
+            command.Fill = fillbyte;
             command.Offset = copyStart;
             command.DestOffset = pasteStart;
             command.Length = copyLength;
@@ -268,8 +268,7 @@ namespace ZappRToolkit
         }
 
         /// <summary>
-        /// Long form (0xAF) with a 4-byte length. Like the short form, it is stored as an Author
-        /// object.
+        /// Long form (0xAF) with a 4-byte length.
         /// </summary>
         private int Comment(int offset)
         {
@@ -278,7 +277,7 @@ namespace ZappRToolkit
             byte[] s = this.ReadBytes(offset, commentLen);
             string comment = Encoding.Default.GetString(s);
 
-            ZappRToolkit.Objects.Author command = new ZappRToolkit.Objects.Author();
+            ZappRToolkit.Objects.Comment command = new ZappRToolkit.Objects.Comment();
             command.Content = comment;
 
             m_list.Add(command);
@@ -295,7 +294,7 @@ namespace ZappRToolkit
             byte[] s = this.ReadBytes(offset, commentLen);
             string comment = Encoding.Default.GetString(s);
 
-            ZappRToolkit.Objects.Author command = new ZappRToolkit.Objects.Author();
+            ZappRToolkit.Objects.Comment command = new ZappRToolkit.Objects.Comment();
             command.Content = comment;
 
             m_list.Add(command);
