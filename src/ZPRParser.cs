@@ -349,7 +349,7 @@ namespace ZappRToolkit
             // Text after the first comma is dropped and every double quote is removed, so a title
             // cannot contain a comma.
             string chTitle = chCommand.Split(',')[0];
-            chTitle = chTitle.Replace("\"", "");
+            chTitle = chTitle.Replace("\"", "").Trim();
 
             Objects.Title title = new Objects.Title();
             title.Content = chTitle;
@@ -369,7 +369,7 @@ namespace ZappRToolkit
 
             // Same rule as TITLE: text after the first comma is dropped and quotes are removed.
             string chOutputName = chCommand.Split(',')[0];
-            chOutputName = chOutputName.Replace("\"", "");
+            chOutputName = chOutputName.Replace("\"", "").Trim();
 
             Objects.Outputname outputName = new Objects.Outputname();
             outputName.Content = chOutputName;
@@ -389,7 +389,7 @@ namespace ZappRToolkit
 
             // Same rule as TITLE: text after the first comma is dropped and quotes are removed.
             string chAuthor = chCommand.Split(',')[0];
-            chAuthor = chAuthor.Replace("\"", "");
+            chAuthor = chAuthor.Replace("\"", "").Trim();
 
             Objects.Author author = new Objects.Author();
             author.Content = chAuthor;
@@ -409,7 +409,7 @@ namespace ZappRToolkit
 
             // Same rule as TITLE. The version stays free text and is not parsed as a number.
             string chVersion = chCommand.Split(',')[0];
-            chVersion = chVersion.Replace("\"", "");
+            chVersion = chVersion.Replace("\"", "").Trim();
 
             Objects.PatchVersion version = new Objects.PatchVersion();
             version.Content = chVersion;
@@ -429,7 +429,7 @@ namespace ZappRToolkit
 
             // Same rule as TITLE: text after the first comma is dropped and quotes are removed.
             string chComment = chCommand.Split(',')[0];
-            chComment = chComment.Replace("\"", "");
+            chComment = chComment.Replace("\"", "").Trim();
 
             Objects.Comment comment = new Objects.Comment();
             comment.Content = chComment;
