@@ -40,9 +40,9 @@ namespace ZappRToolkit.Data
             this.m_out.WriteByte(1); //version
             this.m_out.Write(new byte[11], 0, 11);
 
-            this.WriteRecord(0xA3, this.Title);
-            this.WriteRecord(0xA5, this.Version);
-            this.WriteRecord(0xA4, this.Author);
+            this.WriteRecord(OPCODES.TITLE, this.Title);
+            this.WriteRecord(OPCODES.VERSION, this.Version);
+            this.WriteRecord(OPCODES.AUTHOR, this.Author);
 
             foreach (object command in parser.List)
             {
@@ -52,13 +52,13 @@ namespace ZappRToolkit.Data
                     Objects.Poke poke = (Objects.Poke)command;
                     if (poke.Offset > 0xFF)
                     {
-                        this.m_out.WriteByte(0x01);
+                        this.m_out.WriteByte((byte)OPCODES.POKE);
                         this.m_out.WriteByte(poke.Value);
                         this.WriteLongword(poke.Offset);
                     }
                     else
                     {
-                        this.m_out.WriteByte(0x11);
+                        this.m_out.WriteByte((byte)OPCODES.POKE_S);
                         this.m_out.WriteByte(poke.Value);
                         this.m_out.WriteByte((byte)poke.Offset);
                     }
@@ -66,7 +66,7 @@ namespace ZappRToolkit.Data
                 else if (command is Objects.Blob)
                 {
                     Objects.Blob blob = (Objects.Blob)command;
-                    this.m_out.WriteByte(0xA2);
+                    this.m_out.WriteByte((byte)OPCODES.BLOB);
                     this.WriteLongword(blob.Data.Length);
                     this.WriteLongword(blob.Offset);
                     this.m_out.Write(blob.Data, 0, blob.Data.Length);
@@ -74,23 +74,23 @@ namespace ZappRToolkit.Data
                 else if (command is Objects.Fill)
                 {
                     Objects.Fill fill = (Objects.Fill)command;
-                    this.m_out.WriteByte(0x04);
+                    this.m_out.WriteByte((byte)OPCODES.FILL);
                     this.m_out.WriteByte(fill.Value);
                     this.WriteLongword(fill.Offset);
                     this.WriteLongword(fill.Length);
                 }
             }
 
-            this.m_out.WriteByte(0xFF); // eof
+            this.m_out.WriteByte((byte)OPCODES.EOF);
             this.result = this.m_out.ToArray();
         }
 
         /// <summary>
         /// Opcode, one length byte, then the ASCII text.
         /// </summary>
-        private void WriteRecord(byte opcode, string text)
+        private void WriteRecord(OPCODES opcode, string text)
         {
-            this.m_out.WriteByte(opcode);
+            this.m_out.WriteByte((byte)opcode);
             this.m_out.WriteByte((byte)text.Length);
             this.WriteText(text);
         }
