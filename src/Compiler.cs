@@ -102,7 +102,7 @@ namespace ZappRToolkit
                     if (s.isByte())
                     {
                         Byte.TryParse(s, out tmp);
-                        return;
+                        continue;
                     }
                     else
                     {

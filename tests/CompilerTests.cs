@@ -43,6 +43,18 @@ namespace ZappRToolkit.Tests
             Assert.False(File.Exists(PathOf("bad.zpc")));
         }
 
+        [Theory]
+        [InlineData("#1,#zz", "BB", "Byte error!")]
+        [InlineData("EA", "B", "Byte syntax exception")]
+        [InlineData("#12,#$EA", "BB", null)]
+        public void ParseInstructionChecksEveryByteField(string input, string mask, string message)
+        {
+            var compiler = new Compiler();
+            var error = Record.Exception(() => compiler.ParseInstruction(input, mask));
+
+            Assert.Equal(message, error?.Message);
+        }
+
         [Fact]
         public void MissingSourceFileIsLogged()
         {
