@@ -35,7 +35,7 @@ namespace ZappRToolkit
             fi = null;
 
 
-            FileStream fs = new FileStream(this.Filename, FileMode.Open);
+            FileStream fs = new FileStream(this.Filename, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
 
 

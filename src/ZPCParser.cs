@@ -38,7 +38,7 @@ namespace ZappRToolkit
                 throw new Exception("File error");
             }
 
-            FileStream fs = new FileStream(this.Filename, FileMode.Open);
+            FileStream fs = new FileStream(this.Filename, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             this.m_zpc = br.ReadBytes(this.m_ZPCFileLength);
             br.Close();

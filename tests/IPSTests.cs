@@ -17,7 +17,11 @@ namespace ZappRToolkit.Tests
             converter.Title = "My Hack";
             converter.Version = "1.0";
             converter.Author = "Me";
-            converter.Start();
+            // Another reader holds the file, which refuses writers as a read-only file does.
+            using (File.OpenRead(PathOf("hack.ips")))
+            {
+                converter.Start();
+            }
             File.WriteAllBytes(PathOf("hack.zpc"), converter.result);
             ZPCParser parser = new ZPCParser();
             parser.Filename = PathOf("hack.zpc");

@@ -47,7 +47,11 @@ namespace ZappRToolkit.Tests
             Run(WriteScript("hack.zpr", AllInstructions), PathOf("hack.zpc"));
             ZPCParser parser = new ZPCParser();
             parser.Filename = PathOf("hack.zpc");
-            parser.Start();
+            // Another reader holds the file, which refuses writers as a read-only file does.
+            using (File.OpenRead(PathOf("hack.zpc")))
+            {
+                parser.Start();
+            }
 
             Assert.Equal(Commands("Nop"), Describe(parser.List));
         }
