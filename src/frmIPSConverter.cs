@@ -75,9 +75,9 @@ namespace ZappRToolkit
                 FileStream   fs = new FileStream(chFile, FileMode.Create);
                 fs.Write(ips.result, 0, ips.result.Length);
                 fs.Close();
+                MessageBox.Show("File successfully converted to ZPC", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                this.Close();
             }
-            MessageBox.Show("File successfully converted to ZPC", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
-            this.Close();
         }
 
         protected override void Dispose(bool disposing)
