@@ -224,10 +224,11 @@ namespace ZappRToolkit
 			try
 			{
 				// FileMode.Create replaces an existing file. Write errors are logged, not
-				// rethrown, so DoCompile still returns normally.
-				System.IO.FileStream fn = new System.IO.FileStream(m_destFile, System.IO.FileMode.Create);
-				fn.Write(m_compiler.getCompiledData(), 0, m_compiler.CompiledDataLength);
-				fn.Close();
+				// rethrown, so DoCompile still returns normally; using closes the file either way.
+				using (System.IO.FileStream fn = new System.IO.FileStream(m_destFile, System.IO.FileMode.Create))
+				{
+					fn.Write(m_compiler.getCompiledData(), 0, m_compiler.CompiledDataLength);
+				}
 				addLog("Compiled file saved as '" + m_destFile + "' (" + m_compiler.CompiledDataLength + " bytes).");
 			}
 			catch(Exception ex)
