@@ -113,7 +113,7 @@ namespace ZappRToolkit
                         else
                         {
                             s = s.stripFirstChar();
-                            tmp = (byte)Int32.Parse(s, System.Globalization.NumberStyles.HexNumber);
+                            tmp = Byte.Parse(s, System.Globalization.NumberStyles.HexNumber);
                         }
                         // try to convert
                     }
@@ -240,11 +240,9 @@ namespace ZappRToolkit
 
         public void Fill(string row)
         {
-            // Removes the keyword wherever it appears in the row, but only in all-lower or
-            // all-upper case. The remaining text is split on commas into fill byte, length and
-            // start.
-            row = row.Replace("fill", "");
-            row = row.Replace("FILL", "");
+            // Drops the keyword, which Compile matches in any case. The remaining text is split on
+            // commas into fill byte, length and start.
+            row = row.Substring("FILL".Length);
 
             string[] items = row.Split(',');
             string strFillbyte = items[0].Trim();
@@ -267,8 +265,7 @@ namespace ZappRToolkit
 
         public void Copy(string row)
         {
-            row = row.Replace("copy", "");
-            row = row.Replace("COPY", "");
+            row = row.Substring("COPY".Length);
 
             string[] items = row.Split(',');
             string strSrcStart = items[0].Trim();
@@ -290,8 +287,7 @@ namespace ZappRToolkit
 
         public void Move(string row)
         {
-            row = row.Replace("move", "");
-            row = row.Replace("MOVE", "");
+            row = row.Substring("MOVE".Length);
 
             string[] items = row.Split(',');
             string strFiller = items[0].Trim();
@@ -314,8 +310,7 @@ namespace ZappRToolkit
 
         public void Inject(string row)
         {
-            row = row.Replace("inject", "");
-            row = row.Replace("INJECT", "");
+            row = row.Substring("INJECT".Length);
 
             string[] items = row.Split(',');
             string strInjectByte = items[0].Trim();
@@ -339,11 +334,9 @@ namespace ZappRToolkit
             // Metadata-only instructions emit nothing when Optimize is set.
             if (this.Optimize) { return; }
 
-            row = row.Replace("outputname", "");
-            row = row.Replace("OUTPUTNAME", "");
+            row = row.Substring("OUTPUTNAME".Length);
 
-            string[] items = row.Split(',');
-            string f = items[0].Replace("\"", "");
+            string f = row.Replace("\"", "");
             f = f.Replace("\'", "");
             f = f.Trim();
 
@@ -365,8 +358,7 @@ namespace ZappRToolkit
 
         public void Match_CRC32(string row)
         {
-            row = row.Replace("match_crc32", "");
-            row = row.Replace("MATCH_CRC32", "");
+            row = row.Substring("MATCH_CRC32".Length);
 
             string[] items = row.Split(',');
             string f = items[0].Replace("\"", "");
@@ -390,11 +382,9 @@ namespace ZappRToolkit
         {
             if (this.Optimize) { return; }
 
-            row = row.Replace("comment", "");
-            row = row.Replace("COMMENT", "");
+            row = row.Substring("COMMENT".Length);
 
-            string[] items = row.Split(',');
-            string f = items[0].Replace("\"", "");
+            string f = row.Replace("\"", "");
             f = f.Replace("\'", "");
             f = f.Trim();
 
@@ -420,11 +410,9 @@ namespace ZappRToolkit
         {
             if (this.Optimize) { return; }
 
-            row = row.Replace("title", "");
-            row = row.Replace("TITLE", "");
+            row = row.Substring("TITLE".Length);
 
-            string[] items = row.Split(',');
-            string f = items[0].Replace("\"", "");
+            string f = row.Replace("\"", "");
             f = f.Replace("\'", "");
             f = f.Trim();
 
@@ -453,17 +441,23 @@ namespace ZappRToolkit
         {
             if (this.Optimize) { return; }
 
-            row = row.Replace("version", "");
-            row = row.Replace("VERSION", "");
+            row = row.Substring("VERSION".Length);
 
-            string[] items = row.Split(',');
-            string f = items[0].Replace("\"", "");
+            string f = row.Replace("\"", "");
             f = f.Replace("\'", "");
             f = f.Trim();
 
-            this.WriteByte(0xA5); // instruction
-            this.WriteByte((byte)f.Length);
-            this.WriteString(f);
+            if (f.Length < 255)
+            {
+                this.WriteByte(0xA5); // instruction
+                this.WriteByte((byte)f.Length);
+                this.WriteString(f);
+            }
+            else
+            {
+                this.Compiled = false;
+                this.ErrorMessage = "Version-field must be <255 characters.";
+            }
 
         }
 
@@ -471,17 +465,23 @@ namespace ZappRToolkit
         {
             if (this.Optimize) { return; }
 
-            row = row.Replace("author", "");
-            row = row.Replace("AUTHOR", "");
+            row = row.Substring("AUTHOR".Length);
 
-            string[] items = row.Split(',');
-            string f = items[0].Replace("\"", "");
+            string f = row.Replace("\"", "");
             f = f.Replace("\'", "");
             f = f.Trim();
 
-            this.WriteByte(0xA4); // instruction
-            this.WriteByte((byte)f.Length);
-            this.WriteString(f);
+            if (f.Length < 255)
+            {
+                this.WriteByte(0xA4); // instruction
+                this.WriteByte((byte)f.Length);
+                this.WriteString(f);
+            }
+            else
+            {
+                this.Compiled = false;
+                this.ErrorMessage = "Author-field must be <255 characters.";
+            }
 
         }
 
@@ -503,6 +503,8 @@ namespace ZappRToolkit
             FileStream fs = new FileStream(file_path, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             byte[] data = br.ReadBytes(filesize);
+            br.Close(); br = null;
+            fs.Close(); fs = null;
 
 
             // This only flags the error. The data is still written, and Compile stops after this
@@ -522,15 +524,11 @@ namespace ZappRToolkit
             {
                 this.WriteByte(data[i]);
             }
-
-            br.Close(); br = null;
-            fs.Close(); fs = null;
         }
 
         public void Logo(string row)
         {
-            row = row.Replace("logo", "");
-            row = row.Replace("LOGO", "");
+            row = row.Substring("LOGO".Length);
 
             string[] items = row.Split(',');
             string f = items[0];
@@ -545,17 +543,21 @@ namespace ZappRToolkit
             FileStream fs = new FileStream(file_path, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             byte[] data = br.ReadBytes(filesize);
+            br.Close(); br = null;
+            fs.Close(); fs = null;
 
             System.Drawing.ImageConverter im = new System.Drawing.ImageConverter();
             // ImageConverter throws if the bytes are not a format System.Drawing can decode.
-            System.Drawing.Image i = (System.Drawing.Bitmap)im.ConvertFrom(data);
-            // Dimensions are checked before anything is written, so a rejected logo emits no
-            // bytes.
-            if (i.Width > 128 || i.Height > 128)
+            using (System.Drawing.Image i = (System.Drawing.Bitmap)im.ConvertFrom(data))
             {
-                this.Compiled = false;
-                this.ErrorMessage = "Maximum image-dimensions are 128x128 pixels.";
-                return;
+                // Dimensions are checked before anything is written, so a rejected logo emits no
+                // bytes.
+                if (i.Width > 128 || i.Height > 128)
+                {
+                    this.Compiled = false;
+                    this.ErrorMessage = "Maximum image-dimensions are 128x128 pixels.";
+                    return;
+                }
             }
 
             if (data.Length > 64 * 1024)
@@ -573,22 +575,15 @@ namespace ZappRToolkit
             {
                 this.WriteByte(data[imagebytecount]);
             }
-
-            br.Close(); br = null;
-            fs.Close(); fs = null;
         }
 
         public void Blob(string row)
         {
-            row = row.Replace("blob", "");
-            row = row.Replace("BLOB", "");
-            // Also removes the mixed-case "Blob", so all three spellings of the keyword leave only
-            // the arguments.
-            row = row.Replace("Blob", "");
+            row = row.Substring("BLOB".Length);
 
             string[] items = row.Split(',');
             string f = items[0];
-            string l = items[1];
+            string l = items[1].Trim();
             f = f.Replace("\"", "");
             int offset = Compiler.GetWord(l);
             f = f.Trim();
@@ -603,6 +598,8 @@ namespace ZappRToolkit
             FileStream fs = new FileStream(file_path, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             byte[] data = br.ReadBytes(filesize);
+            br.Close(); br = null;
+            fs.Close(); fs = null;
 
 
          
@@ -618,19 +615,16 @@ namespace ZappRToolkit
             {
                 this.WriteByte(data[imagebytecount]);
             }
-
-            br.Close(); br = null;
-            fs.Close(); fs = null;
         }
 
         public void Poke(string row)
         {
 
-            // Arguments are taken from the text after the first space and split on commas. A space
-            // after the comma would cut the second argument away.
-            string[] temp = row.Split(' ')[1].Split(',');
-            int bytetemp = Compiler.GetByteValue(temp[0]);
-            int offsetemp = Compiler.GetWord(temp[1]);
+            // Arguments are the text after the keyword, split on commas and trimmed, so a space
+            // after the comma is allowed.
+            string[] temp = row.Substring("POKE".Length).Split(',');
+            int bytetemp = Compiler.GetByteValue(temp[0].Trim());
+            int offsetemp = Compiler.GetWord(temp[1].Trim());
 
             // Offsets above 0xFF use the long form: 01, value, 4-byte offset (6 bytes). Smaller
             // ones use 11, value, 1-byte offset (3 bytes). For example, POKE #$EA,$1234 gives 01
@@ -737,9 +731,8 @@ namespace ZappRToolkit
             if (temp.Substring(0,1) == "$")
             {
                 temp = temp.Replace("$", "");
-                // The hex value is cast to byte, so only its low 8 bits are kept. Decimal input
-                // above 255 throws OverflowException instead.
-                output = (byte)Int32.Parse(temp, System.Globalization.NumberStyles.HexNumber);
+                // Hex input above $FF throws OverflowException, as decimal input above 255 does.
+                output = Byte.Parse(temp, System.Globalization.NumberStyles.HexNumber);
             }
             else
             {

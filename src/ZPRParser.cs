@@ -62,86 +62,95 @@ namespace ZappRToolkit
             FileStream   fs = new FileStream(m_filename, FileMode.Open, FileAccess.Read);
             StreamReader sr = new StreamReader(fs);
 
-            // First line must be ZPR1
-            // This is the identifier for a zpr-file
-            if (sr.ReadLine() != "ZPR1")
+            // The reader is closed in finally, so a script that throws leaves no file open.
+            try
             {
-                // The header must match exactly, including case and trailing spaces, so "zpr1" or
-                // "ZPR1 " is rejected.
-                throw new Exception("Not a valid ZPR file.");
-            }
-
-            while (!sr.EndOfStream)
-            {
-                chCommand = sr.ReadLine();
-                // Empty lines are skipped. Only a # or ; in the very first column makes a comment.
-                // This check runs before the trim below, so an indented comment line is handled as
-                // an instruction.
-                if (chCommand.Length > 0)
+                // First line must be ZPR1
+                // This is the identifier for a zpr-file
+                if (sr.ReadLine() != "ZPR1")
                 {
-                    if (chCommand.Substring(0, 1) != "#" && chCommand.Substring(0, 1) != ";")
+                    // The header must match exactly, including case and trailing spaces, so "zpr1" or
+                    // "ZPR1 " is rejected.
+                    throw new Exception("Not a valid ZPR file.");
+                }
+
+                while (!sr.EndOfStream)
+                {
+                    chCommand = sr.ReadLine();
+                    // Empty lines are skipped, and so are lines of only spaces or tabs (the "" case
+                    // below). Only a # or ; in the very first column makes a comment.
+                    // This check runs before the trim below, so an indented comment line is handled as
+                    // an instruction.
+                    if (chCommand.Length > 0)
                     {
-                        chCommand       = chCommand.Trim();
-                        // The keyword is the text up to the first space and is matched
-                        // case-insensitively. The handlers get the trimmed line with its original
-                        // case.
-                        chInstruction   = chCommand.Split(' ')[0].ToUpper();
-                        switch (chInstruction)
+                        if (chCommand.Substring(0, 1) != "#" && chCommand.Substring(0, 1) != ";")
                         {
-                            case "NOP":
-                                break;
-                            case "MOVE":
-                                Move(chCommand);
-                                break;
-                            case "COPY":
-                                Copy(chCommand);
-                                break;
-                            case "FILL":
-                                Fill(chCommand);
-                                break;
-                            case "POKE":
-                                Poke(chCommand);
-                                break;
-                            case "LOGO":
-                                Logo(chCommand);
-                                break;
-                            case "README":
-                                ReadMe(chCommand); 
-                                break;
-                            case "BLOB":
-                                Blob(chCommand);
-                                break;
-                            case "INJECT":
-                                Inject(chCommand);
-                                break;
-                            case "MATCH_CRC32":
-                                MatchCRC32(chCommand);
-                                break;
-                            case "TITLE":
-                                Title(chCommand);
-                                break;
-                            case "OUTPUTNAME":
-                                Outputname(chCommand);
-                                break;
-                            case "AUTHOR":
-                                Author(chCommand);
-                                break;
-                            case "VERSION":
-                                Version(chCommand);
-                                break;
-                            case "COMMENT":
-                                Comment(chCommand);
-                                break;
-                            default:
-                                // An unrecognised keyword aborts the whole parse rather than being
-                                // skipped.
-                                throw new Exception("Unknown instruction '" + chInstruction + "'");
+                            chCommand       = chCommand.Trim();
+                            // The keyword is the text up to the first space and is matched
+                            // case-insensitively. The handlers get the trimmed line with its original
+                            // case.
+                            chInstruction   = chCommand.Split(' ')[0].ToUpper();
+                            switch (chInstruction)
+                            {
+                                case "NOP":
+                                case "":
+                                    break;
+                                case "MOVE":
+                                    Move(chCommand);
+                                    break;
+                                case "COPY":
+                                    Copy(chCommand);
+                                    break;
+                                case "FILL":
+                                    Fill(chCommand);
+                                    break;
+                                case "POKE":
+                                    Poke(chCommand);
+                                    break;
+                                case "LOGO":
+                                    Logo(chCommand);
+                                    break;
+                                case "README":
+                                    ReadMe(chCommand); 
+                                    break;
+                                case "BLOB":
+                                    Blob(chCommand);
+                                    break;
+                                case "INJECT":
+                                    Inject(chCommand);
+                                    break;
+                                case "MATCH_CRC32":
+                                    MatchCRC32(chCommand);
+                                    break;
+                                case "TITLE":
+                                    Title(chCommand);
+                                    break;
+                                case "OUTPUTNAME":
+                                    Outputname(chCommand);
+                                    break;
+                                case "AUTHOR":
+                                    Author(chCommand);
+                                    break;
+                                case "VERSION":
+                                    Version(chCommand);
+                                    break;
+                                case "COMMENT":
+                                    Comment(chCommand);
+                                    break;
+                                default:
+                                    // An unrecognised keyword aborts the whole parse rather than being
+                                    // skipped.
+                                    throw new Exception("Unknown instruction '" + chInstruction + "'");
+                            }
                         }
                     }
                 }
             }
-            sr.Close();
-            fs.Close();
+            finally
+            {
+                sr.Close();
+                fs.Close();
+            }
             sr = null;
             fs = null;
             return count;
@@ -154,8 +163,7 @@ namespace ZappRToolkit
         private void MatchCRC32(string chCommand)
         {
             // Match_Crc32 "AABBCCDD"
-            chCommand = chCommand.Replace("match_crc32", "");
-            chCommand = chCommand.Replace("MATCH_CRC32", "");
+            chCommand = chCommand.Substring("MATCH_CRC32".Length);
 
             // Removing the keyword leaves a leading space, so after the split the quoted value is
             // at index 1, not 0.
@@ -187,8 +195,7 @@ namespace ZappRToolkit
             int    iLength;
             int    iDestOffset;
 
-            chCommand = chCommand.Replace("move", "");
-            chCommand = chCommand.Replace("MOVE", "");
+            chCommand = chCommand.Substring("MOVE".Length);
 
             // Four comma-separated fields: fill, source offset, length, destination offset. "MOVE
             // #$00,$100,$20,$400" gives Fill 0, Offset 256, Length 32, DestOffset 1024. Fields are
@@ -226,8 +233,7 @@ namespace ZappRToolkit
             string chLength;
             string chDestOffset;
 
-            chCommand = chCommand.Replace("copy", "");
-            chCommand = chCommand.Replace("COPY", "");
+            chCommand = chCommand.Substring("COPY".Length);
 
             // Three fields: source offset, length, destination offset. All go through GetWord, so
             // each may be decimal or $-hex.
@@ -260,8 +266,7 @@ namespace ZappRToolkit
             int    iOffset;
             int    iLength;
 
-            chCommand = chCommand.Replace("fill", "");
-            chCommand = chCommand.Replace("FILL", "");
+            chCommand = chCommand.Substring("FILL".Length);
 
             // Fields are value, offset, length: "FILL #$FF,$0,16" gives Value 255, Offset 0,
             // Length 16.
@@ -290,12 +295,11 @@ namespace ZappRToolkit
         /// <param name="chCommand">A poke instruction</param>
         private void Poke(string chCommand)
         {
-            // Unlike the other handlers this splits on spaces first, so the arguments must contain
-            // no space. "POKE #$EA,$1234" gives Value 234, Offset 4660. With a space after the
-            // comma the offset field is empty and GetWord throws.
-            string[] chResult = chCommand.Split(' ')[1].Split(',');
-            string chValue = chResult[0];
-            string chOffset = chResult[1];
+            // Fields are value and offset, trimmed like the other handlers' fields: "POKE
+            // #$EA,$1234" gives Value 234, Offset 4660.
+            string[] chResult = chCommand.Substring("POKE".Length).Split(',');
+            string chValue = chResult[0].Trim();
+            string chOffset = chResult[1].Trim();
             byte pokeValue = GetByteValue(chValue);
             int pokeOffset = GetWord(chOffset);
 
@@ -314,8 +318,7 @@ namespace ZappRToolkit
         /// <param name="chCommand">A logo instruction</param>
         private void Logo(string chCommand)
         {
-            chCommand = chCommand.Replace("logo", "");
-            chCommand = chCommand.Replace("LOGO", "");
+            chCommand = chCommand.Substring("LOGO".Length);
 
             // Only the first comma field is used. Quotes are removed, the name is resolved against
             // the script's directory, and the whole file is read into Data.
@@ -328,7 +331,9 @@ namespace ZappRToolkit
             FileInfo fi     = new FileInfo(chFile);
             int iSize       = (int)fi.Length;
 
-            byte[] data     = new BinaryReader(new FileStream(chFile, FileMode.Open, FileAccess.Read)).ReadBytes(iSize);
+            BinaryReader br = new BinaryReader(new FileStream(chFile, FileMode.Open, FileAccess.Read));
+            byte[] data     = br.ReadBytes(iSize);
+            br.Close();
 
             Objects.Logo logo = new Objects.Logo();
             logo.Data = data;
@@ -343,12 +348,10 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "title" instruction</param>
         private void Title(string chCommand)
         {
-            chCommand = chCommand.Replace("title", "");
-            chCommand = chCommand.Replace("TITLE", "");
+            chCommand = chCommand.Substring("TITLE".Length);
 
-            // Text after the first comma is dropped and every double quote is removed, so a title
-            // cannot contain a comma.
-            string chTitle = chCommand.Split(',')[0];
+            // Every double quote is removed; commas stay part of the title.
+            string chTitle = chCommand;
             chTitle = chTitle.Replace("\"", "").Trim();
 
             Objects.Title title = new Objects.Title();
@@ -364,11 +367,10 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "outputname" instruction</param>
         private void Outputname(string chCommand)
         {
-            chCommand = chCommand.Replace("outputname", "");
-            chCommand = chCommand.Replace("OUTPUTNAME", "");
+            chCommand = chCommand.Substring("OUTPUTNAME".Length);
 
-            // Same rule as TITLE: text after the first comma is dropped and quotes are removed.
-            string chOutputName = chCommand.Split(',')[0];
+            // Same rule as TITLE: quotes are removed.
+            string chOutputName = chCommand;
             chOutputName = chOutputName.Replace("\"", "").Trim();
 
             Objects.Outputname outputName = new Objects.Outputname();
@@ -384,11 +386,10 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "author" instruction</param>
         private void Author(string chCommand)
         {
-            chCommand = chCommand.Replace("author", "");
-            chCommand = chCommand.Replace("AUTHOR", "");
+            chCommand = chCommand.Substring("AUTHOR".Length);
 
-            // Same rule as TITLE: text after the first comma is dropped and quotes are removed.
-            string chAuthor = chCommand.Split(',')[0];
+            // Same rule as TITLE: quotes are removed.
+            string chAuthor = chCommand;
             chAuthor = chAuthor.Replace("\"", "").Trim();
 
             Objects.Author author = new Objects.Author();
@@ -404,11 +405,10 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "version" instruction</param>
         private void Version(string chCommand)
         {
-            chCommand = chCommand.Replace("version", "");
-            chCommand = chCommand.Replace("VERSION", "");
+            chCommand = chCommand.Substring("VERSION".Length);
 
             // Same rule as TITLE. The version stays free text and is not parsed as a number.
-            string chVersion = chCommand.Split(',')[0];
+            string chVersion = chCommand;
             chVersion = chVersion.Replace("\"", "").Trim();
 
             Objects.PatchVersion version = new Objects.PatchVersion();
@@ -424,11 +424,10 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "comment" instruction</param>
         private void Comment(string chCommand)
         {
-            chCommand = chCommand.Replace("comment", "");
-            chCommand = chCommand.Replace("COMMENT", "");
+            chCommand = chCommand.Substring("COMMENT".Length);
 
-            // Same rule as TITLE: text after the first comma is dropped and quotes are removed.
-            string chComment = chCommand.Split(',')[0];
+            // Same rule as TITLE: quotes are removed.
+            string chComment = chCommand;
             chComment = chComment.Replace("\"", "").Trim();
 
             Objects.Comment comment = new Objects.Comment();
@@ -444,8 +443,7 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "readme" instruction</param>
         private void ReadMe (string chCommand)
         {
-            chCommand = chCommand.Replace("readme", "");
-            chCommand = chCommand.Replace("README", "");
+            chCommand = chCommand.Substring("README".Length);
 
             string chFile = chCommand.Split(',')[0];
             chFile = chFile.Replace("\"", "");
@@ -470,15 +468,13 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "blob" instruction</param>
         private void Blob(string chCommand)
         {
-            chCommand = chCommand.Replace("blob", "");
-            chCommand = chCommand.Replace("BLOB", "");
-            chCommand = chCommand.Replace("Blob", "");
+            chCommand = chCommand.Substring("BLOB".Length);
             // Fields are the quoted file name and the offset. "BLOB "gfx.bin",$8000" gives Offset
             // 32768 and Data holding all of gfx.bin, read from the script's directory. The file
             // name cannot contain a comma.
             string[] chParm = chCommand.Split(',');
             string   chFile = chParm[0];
-            string   chOffset = chParm[1];
+            string   chOffset = chParm[1].Trim();
             chFile = chFile.Replace("\"", "");
             int offset = GetWord(chOffset);
             chFile = chFile.Trim();
@@ -506,8 +502,7 @@ namespace ZappRToolkit
         /// <param name="chCommand">The "inject" instruction</param>
         private void Inject(string chCommand)
         {
-            chCommand = chCommand.Replace("inject", "");
-            chCommand = chCommand.Replace("INJECT", "");
+            chCommand = chCommand.Substring("INJECT".Length);
 
             // Fields are value, offset, length, in the same order as FILL.
             string[] chParm = chCommand.Split(',');
@@ -566,11 +561,11 @@ namespace ZappRToolkit
             if (chValue.Substring(0, 1) == "$")
             {
                 chValue = chValue.Replace("$", "");
-                value = (byte)int.Parse(chValue, System.Globalization.NumberStyles.HexNumber);
+                value = byte.Parse(chValue, System.Globalization.NumberStyles.HexNumber);
             }
             else
             {
-                // The decimal path throws OverflowException for values above 255.
+                // Both paths throw OverflowException for values above 255.
                 value = Convert.ToByte(chValue);
             }
             return value;

@@ -28,8 +28,36 @@ namespace ZappRToolkit.Tests
         {
             ZPRParser parser = new ZPRParser(WriteScript("hack.zpr", AllInstructions));
             parser.StartZPR();
+            // The parse has closed the files it read, so the logo can be written again.
+            File.WriteAllBytes(PathOf("pic.png"), File.ReadAllBytes(PathOf("pic.png")));
 
             Assert.Equal(Commands("MatchCRC32 Value=AABBCCDD"), Describe(parser.List));
+        }
+
+        [Fact]
+        public void ArgumentsStayWholeWhateverTheKeywordsCaseOrSpacing()
+        {
+            // Keywords in mixed case, texts with commas, a space after a comma, and file names
+            // and texts that hold their instruction's keyword.
+            File.Copy(PathOf("pic.png"), PathOf("logo.png"));
+            File.Copy(PathOf("data.bin"), PathOf("blob.bin"));
+            string script = WriteScript("mixed.zpr", "Title \"My Hack, part 2\"", "Comment \"a comment, with a comma\"",
+                "Poke #$EA, $1234", "Move #$FF,$10,$20,$30", "Logo \"logo.png\"", "Blob \"blob.bin\", $8000");
+            string[] expected =
+            {
+                "Title Content=My Hack, part 2", "Comment Content=a comment, with a comma", "Poke Value=234 Offset=4660",
+                "Move Fill=255 Offset=16 DestOffset=48 Length=32",
+                "Logo Data=" + BitConverter.ToString(File.ReadAllBytes(PathOf("logo.png"))), "Blob Offset=32768 Data=01-02-03"
+            };
+            ZPRParser zpr = new ZPRParser(script);
+            zpr.StartZPR();
+            Run(script, PathOf("mixed.zpc"));
+            ZPCParser zpc = new ZPCParser();
+            zpc.Filename = PathOf("mixed.zpc");
+            zpc.Start();
+
+            Assert.Equal(expected, Describe(zpr.List));
+            Assert.Equal(expected, Describe(zpc.List));
         }
 
         [Fact]
